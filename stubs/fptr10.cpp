@@ -1,8 +1,10 @@
 // Stand-in for the native driver library fptr10 and the register behind it. It talks to no
 // device: settings, parameters and the connection flag are kept per handle in memory.
+#include <algorithm>
 #include <codecvt>
 #include <cstdio>
 #include <cstring>
+#include <cwchar>
 #include <locale>
 #include <map>
 #include <string>
