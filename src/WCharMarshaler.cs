@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -7,8 +8,7 @@ namespace Zendaren.Drivers10.Fptr
 {
     public class WCharMarshaler : ICustomMarshaler
     {
-        [ThreadStatic]
-        private IDictionary<IntPtr, StringBuilder> _strings = new Dictionary<IntPtr, StringBuilder>();
+        private IDictionary<IntPtr, StringBuilder> _strings = new ConcurrentDictionary<IntPtr, StringBuilder>();
 
         private static WCharMarshaler _staticInstance;
 

@@ -22,6 +22,7 @@ namespace Zendaren.Drivers10.Fptr
 			var settings = "{\"Модель\": \"" + new string('ж', 400) + "\"}";
 			_fptr.setSettings(settings);
 			Assert.Equal(settings, _fptr.getSettings());
+			System.Threading.Tasks.Parallel.For(0, 200000, i => Assert.Equal(settings, _fptr.getSettings()));
 			_fptr.setSingleSetting("Port", "USB");
 			Assert.Equal("USB", _fptr.getSingleSetting("Port"));
 			Assert.Equal(0, _fptr.applySingleSettings());
