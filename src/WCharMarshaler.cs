@@ -22,14 +22,13 @@ namespace Zendaren.Drivers10.Fptr
             byte[] bytes;
             IntPtr pNativeData;
 
-            if (managedObj is string)
+            if (managedObj is string text)
             {
-                bytes = OSDetector.Encoding.GetBytes((string)managedObj);
+                bytes = OSDetector.Encoding.GetBytes(text);
                 pNativeData = Marshal.AllocHGlobal(bytes.Length + OSDetector.SymbolSize);
             }
-            else if (managedObj is StringBuilder)
+            else if (managedObj is StringBuilder sb)
             {
-                var sb = (StringBuilder)managedObj;
                 bytes = OSDetector.Encoding.GetBytes(sb.ToString());
 
                 // The buffer is sized to the builder's Capacity in symbols, so the driver can
@@ -91,7 +90,7 @@ namespace Zendaren.Drivers10.Fptr
                 throw new MarshalDirectiveException("Can`t find StringBuffer for pointer");
             }
             buffer.Clear();
-            buffer.Append((object)new StringBuilder(OSDetector.Encoding.GetString(bytes)));
+            buffer.Append(OSDetector.Encoding.GetString(bytes));
 
             return buffer;
         }
